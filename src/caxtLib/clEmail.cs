@@ -1,0 +1,16 @@
+using System.Net.Mail;
+namespace caxtLib
+{
+    public class clEmail
+    {
+        public void envioTeste( string para, string assunto, string de, object mensagem )
+        {
+            using( MailMessage email = new MailMessage( de, para, assunto, System.Convert.ToString( mensagem ) ) )
+            using( SmtpClient smtp = new SmtpClient( System.Configuration.ConfigurationManager.AppSettings["smtpHost"], System.Convert.ToInt32( System.Configuration.ConfigurationManager.AppSettings["smtpPort"] ) ) )
+            {
+                email.IsBodyHtml = true;
+                smtp.Send( email );
+            }
+        }
+    }
+}
