@@ -9,13 +9,14 @@ namespace estatGer.Tests
     // Roda o estat-ger.dll compilado como num agendamento: a pasta de trabalho guarda a lista de emails.
     public class clTesteEstatGer
     {
-        static readonly System.Configuration.Configuration configuracao = System.Configuration.ConfigurationManager.OpenExeConfiguration( System.IO.Path.Combine( System.AppContext.BaseDirectory, "estat-ger.dll" ) );
+        static readonly string programa = System.IO.Path.Combine( System.AppContext.BaseDirectory, "estat-ger.dll" );
+        static readonly System.Configuration.Configuration configuracao = System.Configuration.ConfigurationManager.OpenExeConfiguration( programa );
 
         static string executar( params string[] emails )
         {
             string pasta = System.IO.Directory.CreateTempSubdirectory().FullName;
             System.IO.File.WriteAllLines( System.IO.Path.Combine( pasta, "C:\\util-estacionamento\\lista-email-estacionamento.txt" ), emails );
-            ProcessStartInfo info = new ProcessStartInfo( "dotnet", System.IO.Path.Combine( System.AppContext.BaseDirectory, "estat-ger.dll" ) );
+            ProcessStartInfo info = new ProcessStartInfo( "dotnet", programa );
             info.WorkingDirectory = pasta;
             info.RedirectStandardOutput = true;
             using( Process processo = System.Diagnostics.Process.Start( info ) )
@@ -58,6 +59,7 @@ namespace estatGer.Tests
                 Assert.Equal( new[] { "gerencia@shopping.example", "ti@shopping.example" }, servidor.ReceivedEmail.Select( m => m.ToAddresses[0].Address ).OrderBy( e => e ).ToArray() );
                 foreach( SmtpMessage mensagem in servidor.ReceivedEmail )
                 {
+                    Assert.Equal( "ti@shopping.example", mensagem.FromAddress.Address );
                     Assert.StartsWith( "Estatísticas Estacionamento - ", mensagem.Subject );
                     Assert.EndsWith( " - 2", mensagem.Subject );
                     Assert.Contains( "Content-Type: text/html", mensagem.Data );
