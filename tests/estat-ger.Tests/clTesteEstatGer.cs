@@ -12,7 +12,7 @@ namespace estatGer.Tests
         static readonly string programa = System.IO.Path.Combine( System.AppContext.BaseDirectory, "estat-ger.dll" );
         static readonly System.Configuration.Configuration configuracao = System.Configuration.ConfigurationManager.OpenExeConfiguration( programa );
 
-        static string executar( params string[] emails )
+        static string executar( int codigoSaida, params string[] emails )
         {
             string pasta = System.IO.Directory.CreateTempSubdirectory().FullName;
             System.IO.File.WriteAllLines( System.IO.Path.Combine( pasta, "C:\\util-estacionamento\\lista-email-estacionamento.txt" ), emails );
@@ -23,7 +23,7 @@ namespace estatGer.Tests
             {
                 string saida = processo.StandardOutput.ReadToEnd();
                 processo.WaitForExit();
-                Assert.Equal( 0, processo.ExitCode );
+                Assert.Equal( codigoSaida, processo.ExitCode );
                 return saida;
             }
         }
@@ -52,7 +52,7 @@ namespace estatGer.Tests
             semear( -3.5, null, -5.5, -1.5, -11.5, -6.5, -0.5, null, -30, null );
             using( SimpleSmtpServer servidor = SimpleSmtpServer.Start( System.Convert.ToInt32( configuracao.AppSettings.Settings["smtpPort"].Value ) ) )
             {
-                string saida = executar( "gerencia@shopping.example", "ti@shopping.example" );
+                string saida = executar( 0, "gerencia@shopping.example", "ti@shopping.example" );
 
                 int[] contagens = saida.Split( '\n' ).Where( l => l.StartsWith( "Quantidade de veículos no período: " ) ).Select( l => System.Convert.ToInt32( l.Split( ' ' )[5] ) ).ToArray();
                 Assert.Equal( new[] { 1, 2, 2, 1, 1, 0, 1, 1, 1, 1, 1, 0 }, contagens );
@@ -72,10 +72,14 @@ namespace estatGer.Tests
         }
 
         [Fact]
-        public void emailMalformadoECapturadoPeloMain()
+        public void emailComErroNaoImpedeOsSeguintesEDaCodigoDeSaida1()
         {
-            string saida = executar( "email-sem-arroba" );
-            Assert.Contains( "ocorreu um erro, favor verificar na linha 208 - ", saida );
+            using( SimpleSmtpServer servidor = SimpleSmtpServer.Start( System.Convert.ToInt32( configuracao.AppSettings.Settings["smtpPort"].Value ) ) )
+            {
+                string saida = executar( 1, "email-sem-arroba", "ti@shopping.example" );
+                Assert.Contains( "ocorreu um erro, favor verificar na linha 208 - ", saida );
+                Assert.Equal( "ti@shopping.example", Assert.Single( servidor.ReceivedEmail ).ToAddresses[0].Address );
+            }
         }
     }
 }

@@ -157,20 +157,21 @@ clConn varclConn = new clConn();
         System.Console.WriteLine( varclGeral.Source );
         varclGeral.fOpenText();
         var strEmailList = varclGeral.readerArr;
-        try
+        foreach (string strEmail in strEmailList)
         {
-            foreach (string strEmail in strEmailList)
+            try
                 {
                     System.Console.Write( "enviando email para: " + strEmail );
                     varclEmail.envioTeste( strEmail, "Estatísticas Estacionamento - " + System.Convert.ToString( horarioatual ) + " - " + System.Convert.ToString( qtd_entradas ), "ti@shopping.example", RuntimeHelpers.GetObjectValue( strMensagem ) );
                 }
-        }
         catch (Exception error_0)
         {
 		        ProjectData.SetProjectError( error_0 );
             Exception emailerror = error_0;
             System.Console.Write( "ocorreu um erro, favor verificar na linha 208 - " + emailerror.Message );
+            System.Environment.ExitCode = 1;
             ProjectData.ClearProjectError();
+        }
         }
     }
 }
