@@ -11,6 +11,7 @@ namespace estatGer.Tests
     {
         static readonly string programa = System.IO.Path.Combine( System.AppContext.BaseDirectory, "estat-ger.dll" );
         static readonly System.Configuration.Configuration configuracao = System.Configuration.ConfigurationManager.OpenExeConfiguration( programa );
+        static readonly int portaSmtp = System.Convert.ToInt32( configuracao.AppSettings.Settings["smtpPort"].Value );
 
         static string executar( int codigoSaida, params string[] emails )
         {
@@ -50,7 +51,7 @@ namespace estatGer.Tests
         public void imprimeAs12HorasEEnviaORelatorioACadaEmail()
         {
             semear( -3.5, null, -5.5, -1.5, -11.5, -6.5, -0.5, null, -30, null );
-            using( SimpleSmtpServer servidor = SimpleSmtpServer.Start( System.Convert.ToInt32( configuracao.AppSettings.Settings["smtpPort"].Value ) ) )
+            using( SimpleSmtpServer servidor = SimpleSmtpServer.Start( portaSmtp ) )
             {
                 string saida = executar( 0, "gerencia@shopping.example", "ti@shopping.example" );
 
@@ -74,7 +75,7 @@ namespace estatGer.Tests
         [Fact]
         public void emailComErroNaoImpedeOsSeguintesEDaCodigoDeSaida1()
         {
-            using( SimpleSmtpServer servidor = SimpleSmtpServer.Start( System.Convert.ToInt32( configuracao.AppSettings.Settings["smtpPort"].Value ) ) )
+            using( SimpleSmtpServer servidor = SimpleSmtpServer.Start( portaSmtp ) )
             {
                 string saida = executar( 1, "email-sem-arroba", "ti@shopping.example" );
                 Assert.Contains( "ocorreu um erro, favor verificar na linha 208 - ", saida );

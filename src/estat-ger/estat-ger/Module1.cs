@@ -159,7 +159,7 @@ clConn varclConn = new clConn();
         var strEmailList = varclGeral.readerArr;
         foreach (string strEmail in strEmailList)
         {
-            try
+        try
                 {
                     System.Console.Write( "enviando email para: " + strEmail );
                     varclEmail.envioTeste( strEmail, "Estatísticas Estacionamento - " + System.Convert.ToString( horarioatual ) + " - " + System.Convert.ToString( qtd_entradas ), "ti@shopping.example", RuntimeHelpers.GetObjectValue( strMensagem ) );
