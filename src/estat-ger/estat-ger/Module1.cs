@@ -17,58 +17,58 @@ clConn varclConn = new clConn();
         var dtFluxo = varclConn.consultarFluxoEstacionamento( 3 );
         var qtdtotal = dtFluxo.Rows.Count;
         int qtd_total_1 = default, qtd_total_2 = default, qtd_total_3 = default, qtd_total_4 = default, qtd_total_5 = default, qtd_total_6 = default, qtd_total_7 = default, qtd_total_8 = default, qtd_total_9 = default, qtd_total_10 = default, qtd_total_11 = default, qtd_total_12 = default;
-        int parte_decimal = -1;
-        for (; parte_decimal > -13; parte_decimal = checked(parte_decimal - 1))
+        int deslocamento_horas = -1;
+        for (; deslocamento_horas > -13; deslocamento_horas = checked(deslocamento_horas - 1))
         {
             foreach (DataRow row in dtFluxo.Rows)
             {
-                if (Operators.ConditionalCompareObjectLessEqual(row["movDatEnt"], horarioatual.AddHours(parte_decimal), false))
+                if (Operators.ConditionalCompareObjectLessEqual(row["movDatEnt"], horarioatual.AddHours(deslocamento_horas), false))
                 {
-						if(parte_decimal == -1)
+						if(deslocamento_horas == -1)
 						{
 							qtd_total_1 = qtd_total_1 + 1;
 						}
-						if(parte_decimal == -2)
+						if(deslocamento_horas == -2)
 						{
 							qtd_total_2 = qtd_total_2 + 1;
 						}
-						if(parte_decimal == -3)
+						if(deslocamento_horas == -3)
 						{
 							qtd_total_3 = qtd_total_3 + 1;
 						}
-						if(parte_decimal == -4)
+						if(deslocamento_horas == -4)
 						{
 							qtd_total_4 = qtd_total_4 + 1;
 						}
-						if(parte_decimal == -5)
+						if(deslocamento_horas == -5)
 						{
 							qtd_total_5 = qtd_total_5 + 1;
 						}
-						if(parte_decimal == -6)
+						if(deslocamento_horas == -6)
 						{
 							qtd_total_6 = qtd_total_6 + 1;
 						}
-						if(parte_decimal == -7)
+						if(deslocamento_horas == -7)
 						{
 							qtd_total_7 = qtd_total_7 + 1;
 						}
-						if(parte_decimal == -8)
+						if(deslocamento_horas == -8)
 						{
 							qtd_total_8 = qtd_total_8 + 1;
 						}
-						if(parte_decimal == -9)
+						if(deslocamento_horas == -9)
 						{
 							qtd_total_9 = qtd_total_9 + 1;
 						}
-						if(parte_decimal == -10)
+						if(deslocamento_horas == -10)
 						{
 							qtd_total_10 = qtd_total_10 + 1;
 						}
-						if(parte_decimal == -11)
+						if(deslocamento_horas == -11)
 						{
 							qtd_total_11 = qtd_total_11 + 1;
 						}
-						if(parte_decimal == -12)
+						if(deslocamento_horas == -12)
 						{
 							qtd_total_12 = qtd_total_12 + 1;
 						}
@@ -76,58 +76,58 @@ clConn varclConn = new clConn();
             }
         }
         dtFluxo = varclConn.consultarFluxoEstacionamento( 4 );
-        parte_decimal = -1;
-        for (; parte_decimal > -13; parte_decimal = checked(parte_decimal - 1))
+        deslocamento_horas = -1;
+        for (; deslocamento_horas > -13; deslocamento_horas = checked(deslocamento_horas - 1))
         {
             foreach (DataRow row in dtFluxo.Rows)
             {
-                if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectLessEqual(row["movDatEnt"], horarioatual.AddHours(parte_decimal), false), Operators.CompareObjectLess(row["MovDatSai"], horarioatual.AddHours(parte_decimal), false))))
+                if (Conversions.ToBoolean(Operators.AndObject(Operators.CompareObjectLessEqual(row["movDatEnt"], horarioatual.AddHours(deslocamento_horas), false), Operators.CompareObjectLess(row["MovDatSai"], horarioatual.AddHours(deslocamento_horas), false))))
                 {
-						if(parte_decimal == -1)
+						if(deslocamento_horas == -1)
 						{
 							qtd_total_1 = qtd_total_1 - 1;
 						}
-						if(parte_decimal == -2)
+						if(deslocamento_horas == -2)
 						{
 							qtd_total_2 = qtd_total_2 - 1;
 						}
-						if(parte_decimal == -3)
+						if(deslocamento_horas == -3)
 						{
 							qtd_total_3 = qtd_total_3 - 1;
 						}
-						if(parte_decimal == -4)
+						if(deslocamento_horas == -4)
 						{
 							qtd_total_4 = qtd_total_4 - 1;
 						}
-						if(parte_decimal == -5)
+						if(deslocamento_horas == -5)
 						{
 							qtd_total_5 = qtd_total_5 - 1;
 						}
-						if(parte_decimal == -6)
+						if(deslocamento_horas == -6)
 						{
 							qtd_total_6 = qtd_total_6 - 1;
 						}
-						if(parte_decimal == -7)
+						if(deslocamento_horas == -7)
 						{
 							qtd_total_7 = qtd_total_7 - 1;
 						}
-						if(parte_decimal == -8)
+						if(deslocamento_horas == -8)
 						{
 							qtd_total_8 = qtd_total_8 - 1;
 						}
-						if(parte_decimal == -9)
+						if(deslocamento_horas == -9)
 						{
 							qtd_total_9 = qtd_total_9 - 1;
 						}
-						if(parte_decimal == -10)
+						if(deslocamento_horas == -10)
 						{
 							qtd_total_10 = qtd_total_10 - 1;
 						}
-						if(parte_decimal == -11)
+						if(deslocamento_horas == -11)
 						{
 							qtd_total_11 = qtd_total_11 - 1;
 						}
-						if(parte_decimal == -12)
+						if(deslocamento_horas == -12)
 						{
 							qtd_total_12 = qtd_total_12 - 1;
 						}
