@@ -164,10 +164,9 @@ clConn varclConn = new clConn();
                     System.Console.Write( "enviando email para: " + strEmail );
                     varclEmail.envioTeste( strEmail, "Estatísticas Estacionamento - " + System.Convert.ToString( horarioatual ) + " - " + System.Convert.ToString( qtd_entradas ), "ti@shopping.example", RuntimeHelpers.GetObjectValue( strMensagem ) );
                 }
-        catch (Exception error_0)
+        catch (Exception emailerror)
         {
-		        ProjectData.SetProjectError( error_0 );
-            Exception emailerror = error_0;
+		        ProjectData.SetProjectError( emailerror );
             System.Console.Write( "ocorreu um erro, favor verificar na linha 208 - " + emailerror.Message );
             System.Environment.ExitCode = 1;
             ProjectData.ClearProjectError();
